@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Sql;
+using Microsoft.Data.Sql;
 using System.Data.SqlClient;
 using System.Threading;
 using Microsoft.SqlServer.Management.Smo;
@@ -240,8 +240,8 @@ namespace MineVia
         {
             try
             {
-                // onlyLocal limits the enumeration to instances on this machine.
-                DataTable dataTable = SmoApplication.EnumAvailableSqlServers(onlyLocal: true);
+                // localOnly limits the enumeration to instances on this machine.
+                DataTable dataTable = SmoApplication.EnumAvailableSqlServers(localOnly: true);
                 foreach (DataRow row in dataTable.Rows)
                 {
                     dbServers.Add(Environment.MachineName + "\\" + row["InstanceName"]);
@@ -380,7 +380,7 @@ namespace MineVia
                 }
                 catch (Exception ex)
                 {
-                    Variables.dialogReturn = false;
+                    MMLibM.Variables.dialogReturn = false;
                     ShowMessage("Fatal error: " + ex.Message);
                     LogMessage.Log(new LogMessageModel
                     {

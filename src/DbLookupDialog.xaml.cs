@@ -4,7 +4,7 @@ using MMLibD;
 using MMLibM;
 using MMLibW;
 using System.Collections.Generic;
-using System.Data.Sql;
+using Microsoft.Data.Sql;
 using System.Data.SqlClient;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,7 +20,7 @@ namespace MineVia
         public DbLookupDialog(Window parent)
         {
             InitializeComponent();
-            Variables.traceLocale = myName;
+            MMLibM.Variables.traceLocale = myName;
             inParent = parent;
 
             // Order matters: index 0 must stay "SSPI", because the selection handler tests the

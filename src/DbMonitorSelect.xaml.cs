@@ -49,7 +49,7 @@ namespace MineVia
       public DbMonitorSelect(Window parent)
       {
          InitializeComponent();
-         Variables.traceLocale = myClass;
+         MMLibM.Variables.traceLocale = myClass;
          inParent = parent;
 
          ShowMessage("");

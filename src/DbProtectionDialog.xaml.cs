@@ -27,7 +27,7 @@ namespace MineVia
       {
          InitializeComponent();
 
-         Variables.traceLocale = myName;
+         MMLibM.Variables.traceLocale = myName;
          this.inParent = parent;
 
          ShowMessage("");

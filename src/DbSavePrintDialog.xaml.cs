@@ -25,7 +25,7 @@ namespace MineVia
       {
          InitializeComponent();
 
-         Variables.traceLocale = myName;
+         MMLibM.Variables.traceLocale = myName;
          this.inParent = parent;
 
          AddLine("Database Servers:");

@@ -5,7 +5,7 @@ using Microsoft.SqlServer.Management.Smo;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Sql;
+using Microsoft.Data.Sql;
 using System.Data.SqlClient;
 using System.Reflection;
 using System.Windows;

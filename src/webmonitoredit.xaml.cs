@@ -33,7 +33,7 @@ namespace MineVia
         public WebMonitorEdit(Window parent)
         {
             InitializeComponent();
-            Variables.traceLocale = myClass;
+            MMLibM.Variables.traceLocale = myClass;
             inParent = parent;
             gridEdit.Visibility = Visibility.Collapsed;
             ShowMessage("");
