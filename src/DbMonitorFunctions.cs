@@ -18,7 +18,7 @@ namespace MineVia {
       // Strings for internal messages and exceptions
       private const string readError = "Error reading database list: ";
       private const string writeError = "Error writing database list: ";
-      private string dataPath = "";
+      internal string dataPath = "";
 
       // Read file and put databses into list, return any error in message
       public bool ReadList(ref List<DatabaseModel> dbList, out string message) {
