@@ -468,9 +468,9 @@ namespace MineVia
             foreach (var db in dbList)
             {
                 string status = "";
-                // Only "sqlserver" and mysql entries are checked; any other access method is
+                // Only mssql and mysql entries are checked; any other access method is
                 // skipped and not logged at all.
-                if (db.AccessMethod == "sqlserver")
+                if (db.AccessMethod == mssql)
                 {
                     if (!DBFunctions.CheckDatabase(db.ConnectionString, false))
                         status = "Down (bad)";

@@ -15,8 +15,8 @@ namespace MineVia
       private const string myClass = "DbMonitorSelect";
 
       /// <summary>
-      /// dbList holds the saved entries; dbIx holds, for each grid row, the dbList index that row
-      /// shows. Both are filled together and trimmed together, so they stay the same length.
+      /// dbList holds the saved entries; dbIx holds, for each entry, the dbList index its grid row
+      /// carries in DbIx. Both are filled together and trimmed together, so they stay the same length.
       /// </summary>
       private List<DatabaseModel> dbList = new List<DatabaseModel>();
       private DbMonitorFunctions dbFuncs;
@@ -142,8 +142,16 @@ namespace MineVia
 
          reportResult.Items.Clear();
 
+         // Only entries whose database or server contains the search text are listed, case
+         // ignored; each row keeps its dbList index in DbIx.
+         string searchString = textSearch.Text.Trim().ToLower();
          for(int ix = 0;ix < dbList.Count;ix += 1)
          {
+            if(searchString != "" && !dbList[ix].DatabaseName.ToLower().Contains(searchString)
+               && !dbList[ix].DatabaseServer.ToLower().Contains(searchString))
+            {
+               continue;
+            }
             string passwordDisplay = dbList[ix].Password;
             if(passwordDisplay != "")
             {
@@ -199,6 +207,13 @@ namespace MineVia
          Display.CenterDialogCoordinates(this, dialogDb);
          dialogDb.ShowDialog();
          gridWhole.IsEnabled = true;
+
+         if(MMLibM.Variables.dialogReturn)
+         {
+            dbList.Add(dialogDb.outDatabase);
+            dbIx.Add(dbList.Count - 1);
+            PopulateReport();
+         }
       }
 
       // Edit a database.
@@ -212,13 +227,19 @@ namespace MineVia
             return;
          }
          // Translate the grid row to its dbList position.
-         editIx = dbIx[selected];
+         editIx = ((ReportFields)reportResult.SelectedItem).DbIx;
 
          gridWhole.IsEnabled = false;
          DbMonitorEditDialog dialogDb = new DbMonitorEditDialog(this, dbList[editIx]);
          Display.CenterDialogCoordinates(this, dialogDb);
          dialogDb.ShowDialog();
          gridWhole.IsEnabled = true;
+
+         if(MMLibM.Variables.dialogReturn)
+         {
+            dbList[editIx] = dialogDb.outDatabase;
+            PopulateReport();
+         }
       }
 
       // Delete a database.
@@ -229,7 +250,7 @@ namespace MineVia
          int selected = reportResult.SelectedIndex;
          if(selected >= 0)
          {
-            int ix = dbIx[selected];
+            int ix = ((ReportFields)reportResult.SelectedItem).DbIx;
             dbList.RemoveAt(ix);
             dbIx.RemoveAt(ix);
             // Keep the row-to-list mapping pointing at the same entries. With dbIx 0,1,2,3 and

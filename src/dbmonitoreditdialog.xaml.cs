@@ -37,10 +37,10 @@ namespace MineVia
 			inDatabase = (DatabaseModel)database.Clone();
 			outDatabase = (DatabaseModel)database.Clone();
 
-			// These shared values carry the dialog's result back to the caller. Cancel and an
-			// unchanged OK set dialogReturn back to false.
+			// These shared values carry the dialog's result back to the caller. dialogReturn starts
+			// false; only an OK with a change sets it true.
 			MMLibM.Variables.traceLocale = myName;
-			MMLibM.Variables.dialogReturn = true;
+			MMLibM.Variables.dialogReturn = false;
 			MMLibM.Variables.dialogMessage = "";
 
 			// Menue values and codes
@@ -99,7 +99,8 @@ namespace MineVia
 			}
 			// dialogReturn is true only when one of these fields differs from the values the
 			// dialog opened with.
-			if (inDatabase.DatabaseServer != outDatabase.DatabaseServer
+			if (inDatabase.AccessMethod != outDatabase.AccessMethod
+				|| inDatabase.DatabaseServer != outDatabase.DatabaseServer
 				|| inDatabase.DatabaseName != outDatabase.DatabaseName
 				|| inDatabase.Security != outDatabase.Security
 				|| inDatabase.UserId != outDatabase.UserId
@@ -570,7 +571,16 @@ namespace MineVia
 
 			// Verify connection
 
-			bool success = MMLibM.DBFunctions.CheckDatabase(connectionString, true);
+			bool success;
+			if (outDatabase.AccessMethod == "mysql")
+			{
+				success = MMLibM.DBFunctions.CheckMySQLDatabase("Server=" + outDatabase.DatabaseServer + ";Database=" + outDatabase.DatabaseName
+					+ ";Uid=" + outDatabase.UserId + ";Pwd=" + outDatabase.Password + ";", true);
+			}
+			else
+			{
+				success = MMLibM.DBFunctions.CheckDatabase(connectionString, true);
+			}
 			if (success)
 			{
 				rv = true;
