@@ -104,7 +104,7 @@ namespace MineVia
             clockTimer.IsEnabled = true;
 
             // set polling interval
-            labelInterval.Content = dispatcherTimer.Interval.Hours.ToString("00") + ":" + dispatcherTimer.Interval.Minutes.ToString("00") + ":" + dispatcherTimer.Interval.Seconds.ToString("00");
+            labelInterval.Content = ((dispatcherTimer.Interval.Days * 24) + dispatcherTimer.Interval.Hours).ToString("00") + ":" + dispatcherTimer.Interval.Minutes.ToString("00") + ":" + dispatcherTimer.Interval.Seconds.ToString("00");
 
             // Polling is allowed only from here on. The poll called just below runs once
             // immediately, instead of waiting a full interval.
@@ -289,7 +289,7 @@ namespace MineVia
             dispatcherTimer.Interval = Variables.webPollingInterval;
 
             // set polling interval
-            labelInterval.Content = dispatcherTimer.Interval.Hours.ToString("00") + ":" + dispatcherTimer.Interval.Minutes.ToString("00") + ":" + dispatcherTimer.Interval.Seconds.ToString("00");
+            labelInterval.Content = ((dispatcherTimer.Interval.Days * 24) + dispatcherTimer.Interval.Hours).ToString("00") + ":" + dispatcherTimer.Interval.Minutes.ToString("00") + ":" + dispatcherTimer.Interval.Seconds.ToString("00");
 
             ButtonIntervalEditEnd();
         }
@@ -803,7 +803,7 @@ namespace MineVia
                     throw new ArgumentException(ef.outMessage);
                 }
 
-                if (ef.Title("Database Monitor Log", 30, 14) == false)
+                if (ef.Title("Web Monitor Log", 30, 14) == false)
                 {
                     throw new ArgumentException(ef.outMessage);
                 }

@@ -111,8 +111,9 @@ namespace MineVia
                 return;
             }
 
-            // webIx[i] always equals i, so the grid row index maps straight to the webList entry.
-            editIx = webIx[index];
+            // The selected row carries its webList index in WebIx, so a filtered row still edits
+            // its own entry.
+            editIx = ((ReportFields)reportResult.SelectedItem).WebIx;
             textEdit.Text = webList[editIx];
             StartEdit();
         }
@@ -123,7 +124,7 @@ namespace MineVia
 
             if (index >= 0)
             {
-                int ix = webIx[index];
+                int ix = ((ReportFields)reportResult.SelectedItem).WebIx;
                 webList.RemoveAt(ix);
                 // webIx always equals 0..Count-1 here, so ix also serves as its own position in
                 // webIx.
@@ -211,8 +212,14 @@ namespace MineVia
             ShowMessage("");
             reportResult.Items.Clear();
 
+            // Only addresses that contain the search text are listed, case ignored.
+            string searchString = textSearch.Text.Trim().ToLower();
             for (int i = 0; i < webList.Count; i++)
             {
+                if (searchString != "" && !webList[i].ToLower().Contains(searchString))
+                {
+                    continue;
+                }
                 reportResult.Items.Add(new ReportFields
                 {
                     WebURL = webList[i],
