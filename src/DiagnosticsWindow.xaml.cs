@@ -283,15 +283,15 @@ namespace MineVia
     {
       // save polling defaults
       UserRunConfig urcDefault = new UserRunConfig();
-      // Only the hours, minutes and seconds parts are stored. The constructor rebuilds the
-      // interval from these three keys on the next start.
-      urcDefault.StoreOther("DbPollingHours", Variables.dbPollingInterval.Hours.ToString());
+      // The whole hours (Days*24+Hours, so 24:00:00 stores 24), minutes and seconds are stored.
+      // The constructor rebuilds the interval from these three keys on the next start.
+      urcDefault.StoreOther("DbPollingHours", ((Variables.dbPollingInterval.Days * 24) + Variables.dbPollingInterval.Hours).ToString());
       urcDefault.StoreOther("DbPollingMinutes", Variables.dbPollingInterval.Minutes.ToString());
       urcDefault.StoreOther("DbPollingSeconds", Variables.dbPollingInterval.Seconds.ToString());
       urcDefault.StoreOther("DbShowCurrentStatus", Variables.dbShowCurrentStatus.ToString());
       urcDefault.StoreOther("DbShowExceptionsOnly", Variables.dbShowExceptionsOnly.ToString());
 
-      urcDefault.StoreOther("WebPollingHours", Variables.webPollingInterval.Hours.ToString());
+      urcDefault.StoreOther("WebPollingHours", ((Variables.webPollingInterval.Days * 24) + Variables.webPollingInterval.Hours).ToString());
       urcDefault.StoreOther("WebPollingMinutes", Variables.webPollingInterval.Minutes.ToString());
       urcDefault.StoreOther("WebPollingSeconds", Variables.webPollingInterval.Seconds.ToString());
       urcDefault.StoreOther("WebShowCurrentStatus", Variables.webShowCurrentStatus.ToString());
@@ -354,6 +354,7 @@ namespace MineVia
 
     private void ButtonMenuInstructions_Click(object sender, RoutedEventArgs e)
     {
+      ButtonInstructions_Click(sender, e);
     }
 
     private void ButtonMenuOverview_Click(object sender, RoutedEventArgs e)

@@ -98,6 +98,7 @@ namespace MineVia
         /// </summary>
         public static void Privacy(Window parent)
         {
+            MMLibM.Browser.Start("https://dalrador.com/Home/Privacy");
         }
         /// <summary>
         /// Information about the system
