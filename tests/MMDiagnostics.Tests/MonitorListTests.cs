@@ -55,6 +55,13 @@ namespace MMDiagnostics.Tests
         }
 
         [Fact]
+        public void DatabaseListWriteBeforeItsPathIsSetFails()
+        {
+            Assert.False(new DbMonitorFunctions().WriteList(new List<DatabaseModel>(), out string message));
+            Assert.StartsWith("Error writing database list: ", message);
+        }
+
+        [Fact]
         public void WebListWrittenComesBackWithoutCommentLines()
         {
             List<string> written = new List<string> { "https://example.com", "http://intranet.local/status" };
