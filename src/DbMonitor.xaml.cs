@@ -151,6 +151,7 @@ namespace MineVia
 
             // The list may have been changed in the Edit window, so it is read again.
             RefreshWithPause();
+            clockTimer.IsEnabled = true;
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -159,10 +160,15 @@ namespace MineVia
 
             Variables.dbShowCurrentStatus = false;
             Variables.dbShowExceptionsOnly = false;
-            if (radioShowAll.IsChecked == true)
+            if (radioShowAll.IsChecked == true || radioShowExceptionsOnly.IsChecked == true)
                 Variables.dbShowCurrentStatus = true;
             if (radioShowExceptionsOnly.IsChecked == true)
                 Variables.dbShowExceptionsOnly = true;
+            // A closed window checks no more; started false also keeps a check that is running
+            // from turning the poll timer on again.
+            started = false;
+            dispatcherTimer?.Stop();
+            clockTimer?.Stop();
             // The parent is placed at this window's position and shown again.
             Hide();
             Display.RestoreWindowCoordinates(this, inParent);
@@ -204,6 +210,7 @@ namespace MineVia
             textIntervalHours.Text = (i.ToString("00"));
             textIntervalMinutes.Text = (dispatcherTimer.Interval.Minutes.ToString("00"));
             textIntervalSeconds.Text = (dispatcherTimer.Interval.Seconds.ToString("00"));
+            labelIntervalMessage.Content = "";
 
             gridInterval.Visibility = Visibility.Visible;
         }
@@ -276,8 +283,8 @@ namespace MineVia
             progressPolling.Value = 0;
 
             // Re-enabling a DispatcherTimer starts a fresh interval, so the next check is one full
-            // interval from now, matching the zeroed progress bar.
-            dispatcherTimer.IsEnabled = true;
+            // interval from now, matching the zeroed progress bar. A paused monitor stays paused.
+            dispatcherTimer.IsEnabled = !isPaused;
 
             clockTimer.IsEnabled = true;
         }
@@ -317,8 +324,8 @@ namespace MineVia
 
             dispatcherTimer.IsEnabled = false;
 
+            // The clock and the grid are turned on again when Window_Activated runs on return.
             clockTimer.IsEnabled = false;
-            // Re-enabled by RefreshWithPause when Window_Activated runs on return.
             gridWhole.IsEnabled = false;
 
             Hide();
@@ -367,7 +374,7 @@ namespace MineVia
 
             gridWhole.IsEnabled = true;
 
-            dispatcherTimer.IsEnabled = true;
+            dispatcherTimer.IsEnabled = !isPaused;
             clockTimer.IsEnabled = true;
         }
 
@@ -536,8 +543,8 @@ namespace MineVia
             Mouse.OverrideCursor = null;
             System.Windows.Forms.Application.DoEvents(); Thread.Sleep(500);
             // Re-enabling restarts the interval, so the next check comes one full interval after
-            // this one finished.
-            dispatcherTimer.IsEnabled = true;
+            // this one finished. A paused or closed monitor stays off.
+            dispatcherTimer.IsEnabled = started && !isPaused;
             gridWhole.IsEnabled = true;
         }
 

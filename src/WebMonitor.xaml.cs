@@ -62,9 +62,9 @@ namespace MineVia
             // set radio buttons
             if (Variables.webShowCurrentStatus == false)
             {
-                // webShowCurrentStatus is tested first: when it is false, Show latest is selected
-                // whatever webShowExceptionsOnly holds. Setting IsChecked here raises Checked,
-                // which fills the grid.
+                // Window_Closing stores Show latest as both false, Show all as true/false and Show
+                // exceptions only as both true. Setting IsChecked here raises Checked, which fills
+                // the grid.
                 radioShowLatest.IsChecked = true;
             }
             else if (Variables.webShowExceptionsOnly == false)
@@ -154,7 +154,7 @@ namespace MineVia
             // Both flags are cleared first, so Show latest is saved as both false.
             Variables.webShowCurrentStatus = false;
             Variables.webShowExceptionsOnly = false;
-            if (radioShowAll.IsChecked == true)
+            if (radioShowAll.IsChecked == true || radioShowExceptionsOnly.IsChecked == true)
             {
                 Variables.webShowCurrentStatus = true;
             }
@@ -162,6 +162,12 @@ namespace MineVia
             {
                 Variables.webShowExceptionsOnly = true;
             }
+
+            // A closed window checks no more; started false also keeps a poll that is running
+            // from turning the poll timer on again.
+            started = false;
+            dispatcherTimer?.Stop();
+            clockTimer?.Stop();
 
             // This window is hidden and its position is copied back to the parent before the
             // parent is shown.
@@ -204,7 +210,7 @@ namespace MineVia
             // Both timers stay off while the interval panel is open, so no poll starts and the bar
             // stays still. An invalid entry returns with the panel still open and the timers still
             // off. Only OK with valid values, or Cancel, reaches ButtonIntervalEditEnd, which
-            // resets lastPolled and turns both timers back on.
+            // resets lastPolled and turns the timers back on (the poll timer only when not paused).
             dispatcherTimer.IsEnabled = false;
             clockTimer.IsEnabled = false;
 
@@ -214,6 +220,7 @@ namespace MineVia
             textIntervalHours.Text = hours.ToString("00");
             textIntervalMinutes.Text = dispatcherTimer.Interval.Minutes.ToString("00");
             textIntervalSeconds.Text = dispatcherTimer.Interval.Seconds.ToString("00");
+            labelIntervalMessage.Content = "";
 
             gridInterval.Visibility = Visibility.Visible;
         }
@@ -310,7 +317,8 @@ namespace MineVia
             lastPolled = DateTime.Now;
             progressPolling.Value = 0;
 
-            dispatcherTimer.IsEnabled = true;
+            // A paused monitor stays paused.
+            dispatcherTimer.IsEnabled = !isPaused;
             clockTimer.IsEnabled = true;
         }
 
@@ -419,7 +427,7 @@ namespace MineVia
             lastPolled = DateTime.Now;
             progressPolling.Value = 0;
             gridWhole.IsEnabled = true;
-            dispatcherTimer.IsEnabled = true;
+            dispatcherTimer.IsEnabled = !isPaused;
             clockTimer.IsEnabled = true;
         }
 
@@ -677,9 +685,9 @@ namespace MineVia
             System.Windows.Forms.Application.DoEvents();
             Thread.Sleep(500);
 
-            // restart dispatcher timer
+            // restart dispatcher timer, unless the window was closed during the poll
 
-            dispatcherTimer.IsEnabled = true;
+            dispatcherTimer.IsEnabled = started && !isPaused;
 
             // clear processing flag
 
