@@ -138,7 +138,9 @@ namespace MineVia
             if (listBoxDatabaseServer.Items.Count > 0)
             {
                 // The server list and its label sit outside gridTop and gridBottom, so they stay
-                // usable while the rest is disabled. Picking an entry re-enables the screen.
+                // usable while the rest is disabled. Picking an entry re-enables the screen, so the
+                // old selection is cleared first: picking it again must raise SelectionChanged.
+                listBoxDatabaseServer.SelectedIndex = -1;
                 DisableScreen();
 
                 labelServerInstance.Visibility = Visibility.Hidden;
@@ -148,6 +150,7 @@ namespace MineVia
 
                 ClearCredentials();
 
+                dbNames.Clear();
                 gridDatabases.Items.Clear();
                 return;
             }

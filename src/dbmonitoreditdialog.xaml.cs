@@ -140,6 +140,7 @@ namespace MineVia
 			textDatabaseName.Text = "";
 			textUserId.Text = "";
 			textPassword.Text = "";
+			passwordBox.Password = "";
 			comboBoxDBManagement.SelectedIndex = -1;
 			comboBoxIntegratedSecurity.SelectedIndex = -1;
 		}
@@ -153,6 +154,7 @@ namespace MineVia
 			{
 				textUserId.Text = "";
 				textPassword.Text = "";
+				passwordBox.Password = "";
 				textUserId.IsEnabled = false;
 				textPassword.IsEnabled = false;
 				labelUserId.Foreground = Brushes.Gray;
@@ -575,7 +577,7 @@ namespace MineVia
 			if (outDatabase.AccessMethod == "mysql")
 			{
 				success = MMLibM.DBFunctions.CheckMySQLDatabase("Server=" + outDatabase.DatabaseServer + ";Database=" + outDatabase.DatabaseName
-					+ ";Uid=" + outDatabase.UserId + ";Pwd=" + outDatabase.Password + ";", true);
+					+ ";Integrated Security=" + outDatabase.Security + ";Uid=" + outDatabase.UserId + ";Pwd=" + outDatabase.Password + ";", true);
 			}
 			else
 			{
