@@ -224,7 +224,9 @@ namespace MineVia {
             }
             return true;
          } catch(Exception ex) {
-            // Setup failures are reported with the read-error prefix.
+            // Setup failures are reported with the read-error prefix. The path is cleared so the
+            // next call sets up again.
+            dataPath = "";
             message = readError + ex.Message;
             return false;
          }

@@ -70,6 +70,7 @@ namespace MineVia {
             }
             return true;
          } catch(Exception ex) {
+            dataPath = "";
             message = readError + ex.Message;
             return false;
          }

@@ -62,6 +62,29 @@ namespace MMDiagnostics.Tests
         }
 
         [Fact]
+        public void DatabaseListReadAfterAFailedSetupSetsUpAgain()
+        {
+            DbMonitorFunctions setup = new DbMonitorFunctions();
+            Assert.True(setup.SetDataPath(out string message), message);
+            string dataFolder = setup.dataPath.Substring(0, setup.dataPath.LastIndexOf('\\'));
+            Directory.Delete(dataFolder, true);
+            // A file where the Data folder belongs makes creating the folder fail.
+            File.WriteAllText(dataFolder, "");
+            DbMonitorFunctions funcs = new DbMonitorFunctions();
+            List<DatabaseModel> read = new List<DatabaseModel>();
+            try
+            {
+                Assert.False(funcs.ReadList(ref read, out message));
+            }
+            finally
+            {
+                File.Delete(dataFolder);
+            }
+
+            Assert.True(funcs.ReadList(ref read, out message), message);
+        }
+
+        [Fact]
         public void WebListWrittenComesBackWithoutCommentLines()
         {
             List<string> written = new List<string> { "https://example.com", "http://intranet.local/status" };
