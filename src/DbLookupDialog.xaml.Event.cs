@@ -231,9 +231,9 @@ namespace MineVia
                 DataTable dataTable = SqlDataSourceEnumerator.Instance.GetDataSources();
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    // The name is always built from this machine's name plus the row's
-                    // InstanceName column.
-                    dbServers.Add(Environment.MachineName + "\\" + row["InstanceName"]);
+                    // A default instance has an empty InstanceName and is named by its server alone.
+                    string instanceName = row["InstanceName"].ToString();
+                    dbServers.Add(row["ServerName"] + (instanceName == "" ? "" : "\\" + instanceName));
                 }
             }
             catch (Exception) { }
@@ -247,7 +247,7 @@ namespace MineVia
                 DataTable dataTable = SmoApplication.EnumAvailableSqlServers(localOnly: true);
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    dbServers.Add(Environment.MachineName + "\\" + row["InstanceName"]);
+                    dbServers.Add(row["Name"].ToString());
                 }
             }
             catch (Exception) { }
@@ -263,7 +263,7 @@ namespace MineVia
                 RegistryView regview = Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32;
                 using (var hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, regview))
                 {
-                    var key = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL");
+                    using var key = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL");
                     if (key != null)
                     {
                         // Each value name under this key is taken as an instance name.
@@ -360,6 +360,7 @@ namespace MineVia
             // System databases are excluded. ORDER BY 1 sorts by the single selected column, the
             // name.
             string sql = "SELECT [NAME] FROM [MASTER].[DBO].[SYSDATABASES] WHERE [NAME] NOT IN ('master', 'model', 'msdb', 'tempdb') ORDER BY 1; ";
+            string searchError = "Did not find any databases, please obtain them in other means";
             using (SqlConnection dbc = new SqlConnection(cnx.ConnectionString))
             {
                 SqlCommand cmd = new SqlCommand(sql, dbc);
@@ -384,7 +385,7 @@ namespace MineVia
                 catch (Exception ex)
                 {
                     MMLibM.Variables.dialogReturn = false;
-                    ShowMessage("Fatal error: " + ex.Message);
+                    searchError = "Fatal error: " + ex.Message;
                     LogMessage.Log(new LogMessageModel
                     {
                         Location = myName,
@@ -401,10 +402,10 @@ namespace MineVia
             EnableScreen();
 
             // A failed connection and a server with only system databases both end here with an
-            // empty list.
+            // empty list; a failed connection shows its error.
             if (dbNames.Count == 0)
             {
-                ShowMessage("Did not find any databases, please obtain them in other means");
+                ShowMessage(searchError);
             }
         }
 

@@ -59,16 +59,15 @@ namespace MineVia
       {
          // Fill the database list.
          dbFuncs = new DbMonitorFunctions();
-         if(!dbFuncs.ReadList(ref dbList, out string message))
-         {
-            ShowMessage(message);
-         }
+         // A read error is shown after PopulateReport, which clears the message line.
+         dbFuncs.ReadList(ref dbList, out string message);
          // Rows start in list order, so row n maps to dbList[n].
          for(int ix = 0;ix < dbList.Count;ix += 1)
          {
             dbIx.Add(ix);
          }
          PopulateReport();
+         ShowMessage(message);
 
          textSearch.Focus();
          started = true;

@@ -337,7 +337,7 @@ namespace MineVia
             try
             {
                 string line;
-                StreamReader file = new StreamReader(logFile);
+                using StreamReader file = new StreamReader(logFile);
                 while ((line = file.ReadLine()) != null)
                 {
                     reportLogView.Items.Add(new ReportFields

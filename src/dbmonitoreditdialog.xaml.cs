@@ -279,7 +279,9 @@ namespace MineVia
 				var howMany = SqlDataSourceEnumerator.Instance.GetDataSources();
 				foreach (DataRow dr in howMany.Rows)
 				{
-					dbServers.Add((string)(Environment.MachineName + "\\" + dr["InstanceName"].ToString()));
+					// A default instance has an empty InstanceName and is named by its server alone.
+					string instanceName = dr["InstanceName"].ToString();
+					dbServers.Add(dr["ServerName"] + (instanceName == "" ? "" : "\\" + instanceName));
 				}
 			}
 			catch (Exception ex)
@@ -295,7 +297,7 @@ namespace MineVia
 				var howMany = SmoApplication.EnumAvailableSqlServers(true);
 				foreach (DataRow dr in howMany.Rows)
 				{
-					dbServers.Add((string)(Environment.MachineName + "\\" + dr["InstanceName"].ToString()));
+					dbServers.Add(dr["Name"].ToString());
 				}
 			}
 			catch (Exception ex)
@@ -315,7 +317,7 @@ namespace MineVia
 				{
 					// Instance names are stored as value names. A missing key returns null and
 					// adds nothing.
-					RegistryKey instancesSubKey = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
+					using RegistryKey instancesSubKey = hklm.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL", false);
 					if(instancesSubKey != null)
 					{
 						foreach (string instanceName in instancesSubKey.GetValueNames())
@@ -405,6 +407,7 @@ namespace MineVia
 			string connectionString = connectionBuilder.ConnectionString;
 			// System databases are left out of the list.
 			string sqlomd = "SELECT [NAME] FROM [MASTER].[DBO].[SYSDATABASES] WHERE [NAME] NOT IN ('master', 'model', 'msdb', 'tempdb') ORDER BY 1; ";
+			string searchError = "Did not find any databases, please obtain them in other means";
 			using (SqlConnection conn = new SqlConnection(connectionString))
 			{
 				SqlCommand command = new SqlCommand(sqlomd, conn);
@@ -422,7 +425,7 @@ namespace MineVia
 				catch (Exception ex)
 				{
 					MMLibM.Variables.dialogReturn = false;
-					ShowMessage("Fatal error: " + ex.Message);
+					searchError = "Fatal error: " + ex.Message;
 					MMLibM.LogMessage.Log(new LogMessageModel() { Location = myName, Message = ex.Message });
 				}
 			}
@@ -440,7 +443,7 @@ namespace MineVia
 
 			if (dbNames.Count == 0)
 			{
-				ShowMessage("Did not find any databases, please obtain them in other means");
+				ShowMessage(searchError);
 				return;
 			}
 			// As with servers, index 0 lets the user back out and keep the typed name.

@@ -45,12 +45,9 @@ namespace MineVia
             webFuncs = new WebMonitorFunctions();
             string message;
 
-            // On a read failure the message is shown and the window still opens with whatever
-            // webList holds.
-            if (!webFuncs.ReadList(ref webList, out message))
-            {
-                ShowMessage(message);
-            }
+            // On a read failure the message is shown, after PopulateReport clears the message
+            // line, and the window still opens with whatever webList holds.
+            webFuncs.ReadList(ref webList, out message);
 
             for (int i = 0; i < webList.Count; i++)
             {
@@ -58,6 +55,7 @@ namespace MineVia
             }
 
             PopulateReport();
+            ShowMessage(message);
             textSearch.Focus();
             started = true;
         }
