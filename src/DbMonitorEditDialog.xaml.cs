@@ -276,8 +276,8 @@ namespace MineVia
 		{
 			try
 			{
-				var howMany = SqlDataSourceEnumerator.Instance.GetDataSources();
-				foreach (DataRow dr in howMany.Rows)
+				DataTable dataTable = SqlDataSourceEnumerator.Instance.GetDataSources();
+				foreach (DataRow dr in dataTable.Rows)
 				{
 					// A default instance has an empty InstanceName and is named by its server alone.
 					string instanceName = dr["InstanceName"].ToString();
@@ -294,8 +294,8 @@ namespace MineVia
 		{
 			try
 			{
-				var howMany = SmoApplication.EnumAvailableSqlServers(true);
-				foreach (DataRow dr in howMany.Rows)
+				DataTable dataTable = SmoApplication.EnumAvailableSqlServers(true);
+				foreach (DataRow dr in dataTable.Rows)
 				{
 					dbServers.Add(dr["Name"].ToString());
 				}
@@ -322,7 +322,7 @@ namespace MineVia
 					{
 						foreach (string instanceName in instancesSubKey.GetValueNames())
 						{
-							dbServers.Add((string)(Environment.MachineName + "\\" + instanceName));
+							dbServers.Add(Environment.MachineName + "\\" + instanceName);
 						}
 					}
 				}
@@ -406,21 +406,21 @@ namespace MineVia
 			}
 			string connectionString = connectionBuilder.ConnectionString;
 			// System databases are left out of the list.
-			string sqlomd = "SELECT [NAME] FROM [MASTER].[DBO].[SYSDATABASES] WHERE [NAME] NOT IN ('master', 'model', 'msdb', 'tempdb') ORDER BY 1; ";
+			string sql = "SELECT [NAME] FROM [MASTER].[DBO].[SYSDATABASES] WHERE [NAME] NOT IN ('master', 'model', 'msdb', 'tempdb') ORDER BY 1; ";
 			string searchError = "Did not find any databases, please obtain them in other means";
 			using (SqlConnection conn = new SqlConnection(connectionString))
 			{
-				SqlCommand command = new SqlCommand(sqlomd, conn);
+				SqlCommand command = new SqlCommand(sql, conn);
 				try
 				{
 					conn.Open();
-					SqlDataReader extractedReader = command.ExecuteReader();
-					while (extractedReader.Read())
+					SqlDataReader sqlReader = command.ExecuteReader();
+					while (sqlReader.Read())
 					{
-						string dbName = extractedReader.GetString(0);
+						string dbName = sqlReader.GetString(0);
 						dbNames.Add(dbName);
 					}
-					extractedReader.Close();
+					sqlReader.Close();
 				}
 				catch (Exception ex)
 				{
