@@ -10,7 +10,6 @@ using MMLibD;
 using MMLibM;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;
-using CellEditEnding = System.Windows.Controls.DataGridCellEditEndingEventArgs;
 using ComboBox = System.Windows.Controls.ComboBox;
 using DataGridCell = System.Windows.Controls.DataGridCell;
 using DataGridCellInfo = System.Windows.Controls.DataGridCellInfo;
@@ -400,12 +399,12 @@ namespace MineVia
 
             if (!isPaused)
             {
-                TimeSpan ts = dtNow - lastPolled;
-                TimeSpan ts2 = dispatcherTimer.Interval;
+                TimeSpan elapsed = dtNow - lastPolled;
+                TimeSpan interval = dispatcherTimer.Interval;
                 // Progress is the elapsed share of the interval: 45 s into a 60 s interval gives
                 // 75. Values past 100 are held at the bar's Maximum.
-                float x = (float)(ts.Ticks) / ts2.Ticks * 100;
-                progressPolling.Value = (int)x;
+                float ratio = (float)(elapsed.Ticks) / interval.Ticks * 100;
+                progressPolling.Value = (int)ratio;
 
 
                 System.Windows.Forms.Application.DoEvents();

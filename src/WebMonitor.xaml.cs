@@ -472,14 +472,14 @@ namespace MineVia
             {
                 // lastPolled is reset after each poll, after interval editing, after export and on
                 // resume, so the bar restarts from zero each time.
-                TimeSpan interval = now - lastPolled;
+                TimeSpan elapsed = now - lastPolled;
 
-                TimeSpan total = dispatcherTimer.Interval;
+                TimeSpan interval = dispatcherTimer.Interval;
 
                 // This is the percentage of the interval that has elapsed since the last poll.
                 // Example: 90 s elapsed of a 00:03:00 interval gives 50. It can pass 100 while a
                 // poll overruns; the ProgressBar's Maximum of 100 caps what is shown.
-                float ratio = ((float)interval.Ticks / (float)total.Ticks) * 100;
+                float ratio = ((float)elapsed.Ticks / interval.Ticks) * 100;
 
                 progressPolling.Value = (int)ratio;
 
@@ -713,8 +713,8 @@ namespace MineVia
 
         private void Resume()
         {
-            TimeSpan interval = DateTime.Now - timePaused;
-            lastPolled = lastPolled.Add(interval);
+            TimeSpan pausedTime = DateTime.Now - timePaused;
+            lastPolled = lastPolled.Add(pausedTime);
             isPaused = false;
             dispatcherTimer.IsEnabled = true;
 
@@ -795,7 +795,7 @@ namespace MineVia
 
                 int cols = columns.Length;
                 // "A:C" covers the three columns and must change if columns are added.
-                string autoFitStart = "A:C";
+                string autoFitRange = "A:C";
 
                 ExportFunctions ef = new ExportFunctions();
 
@@ -848,7 +848,7 @@ namespace MineVia
 
                 // fill remainder of worksheet
 
-                if (ef.AutoFit(autoFitStart) == false)
+                if (ef.AutoFit(autoFitRange) == false)
                 {
                     throw new ArgumentException(ef.outMessage);
                 }
