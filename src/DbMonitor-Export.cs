@@ -19,7 +19,7 @@ namespace MineVia
                 string[] headers = new string[] { "Date/Time", "Server", "Database", "Status" };
                 int numColumns = headers.Length;
                 // Covers columns A to D, one per header; adding a column means changing both.
-                string borderRange = "A:D";
+                string autoFitRange = "A:D";
 
                 ExportFunctions exportFunctions = new();
                 // Each step that reports failure throws its outMessage; the catch below shows and
@@ -52,7 +52,7 @@ namespace MineVia
                         throw new ArgumentException(exportFunctions.outMessage);
                 }
 
-                if (!exportFunctions.AutoFit(borderRange))
+                if (!exportFunctions.AutoFit(autoFitRange))
                     throw new ArgumentException(exportFunctions.outMessage);
 
                 // The final step depends on the choice; an unrecognised one ends the export

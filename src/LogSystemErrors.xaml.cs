@@ -271,9 +271,9 @@ namespace MineVia
             }
             List<SysLogMessagesReportModel> resultSet = new List<SysLogMessagesReportModel>();
             // On failure the message is shown, but whatever resultSet holds is still listed.
-            if (!new MMLibM.SysLogMessagesReadWrite().Read(sysLogMessagesCriteria, ref resultSet, out string message1))
+            if (!new MMLibM.SysLogMessagesReadWrite().Read(sysLogMessagesCriteria, ref resultSet, out string message))
             {
-                ShowMessage(message1, true);
+                ShowMessage(message, true);
             }
             foreach (SysLogMessagesReportModel rec in resultSet)
             {
@@ -342,8 +342,8 @@ namespace MineVia
                     {
                         // GetInt16 requires smallint columns; any other type throws and lands in
                         // the catch below.
-                        applicationId.Add((int)dataRecords.GetInt16(dataRecords.GetOrdinal("ApplicationId")));
-                        executableId.Add((int)dataRecords.GetInt16(dataRecords.GetOrdinal("ExecutableId")));
+                        applicationId.Add(dataRecords.GetInt16(dataRecords.GetOrdinal("ApplicationId")));
+                        executableId.Add(dataRecords.GetInt16(dataRecords.GetOrdinal("ExecutableId")));
                         string applicationName = dataRecords.GetString(dataRecords.GetOrdinal("ApplicationName"));
                         string executableName = dataRecords.GetString(dataRecords.GetOrdinal("ExecutableName"));
                         comboBoxApplication.Items.Add(executableName);
@@ -380,7 +380,7 @@ namespace MineVia
                 // width; Sub Location, Exception and System Only are not exported.
                 string[] columns = { "Log Time", "Run Session", "Application", "Version", "Location", "Message" };
                 int columnMax = columns.Length;
-                string AFcolumn = "A:F";
+                string autoFitRange = "A:F";
 
                 ExportFunctions xL = new ExportFunctions();
 
@@ -432,7 +432,7 @@ namespace MineVia
                 }
 
                 // Autofit all columns.
-                if (!xL.AutoFit(AFcolumn))
+                if (!xL.AutoFit(autoFitRange))
                 {
                     throw new ArgumentException(xL.outMessage);
                 }
