@@ -188,20 +188,20 @@ namespace MineVia {
          message = "";
          try {
             string pPath, appPath;
-            bool made = false;
+            bool inProgramFiles = false;
 
             appPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             pPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
             // This is a plain, case-sensitive prefix match against both Program Files folders. The
             // app folder must be strictly longer than the Program Files path.
             if(appPath.Length > pPath.Length && appPath.Substring(0, pPath.Length) == pPath) {
-               made = true;
+               inProgramFiles = true;
             }
             pPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
             if(appPath.Length > pPath.Length && appPath.Substring(0, pPath.Length) == pPath) {
-               made = true;
+               inProgramFiles = true;
             }
-            if(made) {
+            if(inProgramFiles) {
                dataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                dataPath += "\\DalraDor\\Data";
             } else {

@@ -30,20 +30,20 @@ namespace MineVia
             inParent = parent;
             searchPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             var drivePath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            var notAdmin = false;
+            var inProgramFiles = false;
             // A folder under either Program Files root counts as install-protected, and logs are
             // then read from the common application data folder. The length check requires a
             // subfolder beyond the root itself.
             if (searchPath.Length > drivePath.Length && searchPath.Substring(0, drivePath.Length) == drivePath)
             {
-                notAdmin = true;
+                inProgramFiles = true;
             }
             drivePath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86);
             if (searchPath.Length > drivePath.Length && searchPath.Substring(0, drivePath.Length) == drivePath)
             {
-                notAdmin = true;
+                inProgramFiles = true;
             }
-            if (notAdmin)
+            if (inProgramFiles)
             {
                 searchPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\DalraDor\\Log";
             }
