@@ -665,13 +665,13 @@ namespace MineVia
 
 			// Logic to set cursor at end of the text
 
-			int cnt = textPassword.Text.Length;
-			int end = 0;
+			int start = textPassword.Text.Length;
+			int length = 0;
 
 			// PasswordBox has no public caret property, so its non-public Select(start, length) is
 			// called by reflection. For "abc" this is Select(3, 0), which puts the caret after the
 			// last character.
-			passwordBox.GetType().GetMethod("Select", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(passwordBox, new object[] { cnt, end });
+			passwordBox.GetType().GetMethod("Select", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(passwordBox, new object[] { start, length });
 
 			passwordBox.Focus();
 		}
